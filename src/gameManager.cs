@@ -429,6 +429,7 @@ public class gameManager : MonoBehaviour
         resetCanvas();
         resetScore();
         isGameOver = false;
+        isPaused = false;
         createPiece();
         nextPiece();
     }

@@ -407,6 +407,14 @@ public class GameTests
         Assert.Same(piece, falling());
         Assert.Equal(500, game.score);
 
+        press(KeyCode.P);
+        press(KeyCode.R);
+        piece = falling();
+        y = piece.transform.position.y;
+        wait(1.1f);
+        Assert.False(game.isPaused);
+        Assert.True(piece.transform.position.y < y);
+
         press(KeyCode.KeypadPlus);
         land(game, 0, gameManager.height - 1);
         dropAndLand();
