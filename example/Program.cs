@@ -25,8 +25,14 @@ public static class Program
         show();
         for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
         {
+            MonoBehaviour shown = UnityEngine.Object.FindObjectOfType<MonoBehaviour>();
             if (run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
             {
+                // A scene loaded at the end of the command's last frame starts in the next one.
+                if (UnityEngine.Object.FindObjectOfType<MonoBehaviour>() != shown)
+                {
+                    StandInHost.Frame(step);
+                }
                 show();
             }
             else
@@ -75,9 +81,8 @@ public static class Program
         {
             return false;
         }
-        // The load happens at the end of the next frame; the frame after it starts the game.
         target.onClick.Invoke();
-        wait(2 * step);
+        StandInHost.Frame(step);
         return true;
     }
 
