@@ -11,7 +11,6 @@ using UnityEngine.UI;
 public static class Program
 {
     private const float step = 0.05f;
-    private const string usage = "Commands: click 1-15, click arcade, wait SECONDS, or one key of LeftArrow, RightArrow, UpArrow, DownArrow, P, R, M, F2, KeypadPlus, KeypadMinus, KeypadMultiply, KeypadDivide, Backspace";
 
     public static void Main(string[] args)
     {
@@ -37,7 +36,7 @@ public static class Program
             }
             else
             {
-                Console.WriteLine(usage);
+                Console.WriteLine("Commands: click 1-15, click arcade, wait SECONDS, or one key of " + string.Join(", ", Enum.GetNames<KeyCode>()));
             }
         }
     }
