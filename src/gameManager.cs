@@ -337,7 +337,7 @@ public class gameManager : MonoBehaviour
         }
 
         listOfCreatedPieces.Clear();
-        Destroy(forecast);
+        Destroy(forecast.gameObject);
     }
 
     public void cleanGrid()
@@ -448,6 +448,7 @@ public class gameManager : MonoBehaviour
     public void resetScore() {
         score = 0;
         level = 1;
+        interval = 1f;
         totalLines = 0;
         elapsedTime = 0;
         totalPieces = 0; 

@@ -316,6 +316,8 @@ public class GameTests
         Assert.Equal("Score: 400", game.scoreText.text);
         Assert.Equal("Lines: 2", game.linesText.text);
         Assert.Equal("Level: 2", game.levelText.text);
+        press(KeyCode.F2);
+        Assert.Equal(1f, game.getInterval());
     }
 
     [Fact]
