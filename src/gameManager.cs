@@ -271,9 +271,9 @@ public class gameManager : MonoBehaviour
         {
             if (grid[x, y].childCount > 0)
             {
-                foreach (Transform nesteadChildren in grid[x, y])
+                foreach (Transform nestedChildren in grid[x, y])
                 {
-                    Destroy(nesteadChildren.gameObject);
+                    Destroy(nestedChildren.gameObject);
                 }
             }
             else
