@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job, through the example's scenes and the stand-in's frames.
+/// Plays the game through the example's scenes and the stand-in's frames.
 /// </summary>
 public class GameTests
 {
